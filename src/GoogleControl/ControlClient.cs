@@ -1,0 +1,49 @@
+using System;
+using System.Web;
+using System.Web.SessionState;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using System.IO;
+using System.Net;
+using System.Text;
+
+namespace GoogleControl
+{
+	/// <summary>
+	/// Descripción breve de ControlClient.
+	/// </summary>
+	public partial class ControlClient : System.Web.UI.Page
+	{
+
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+		}
+
+		private void Page_Init(object sender, EventArgs e)
+		{
+			//
+			// CODEGEN: llamada necesaria para el Diseñador de Web Forms de ASP.NET.
+			//
+			InitializeComponent();
+		}
+		
+		public void include(String url)
+		{
+				String from = Request.ServerVariables["HTTP_HOST"] + Request.ServerVariables["URL"];
+				String urlParams = url + "?from=" + from;
+				WebRequest wr=WebRequest.Create(urlParams);
+				wr.Timeout = 1000000;
+				WebResponse wresp=wr.GetResponse(); 
+				StreamReader sr=new StreamReader(wresp.GetResponseStream(), Encoding.UTF8); 
+				int BUFSIZE=1024;
+				char[] cbuf=new char[BUFSIZE];
+				int rlen=0; 
+				rlen=sr.Read(cbuf, 0, BUFSIZE); 
+				while(rlen>0) { 
+					String tmp=new String(cbuf,0,rlen);
+					Response.Write(tmp.Replace("GoogleForm.aspx",url));
+					rlen=sr.Read(cbuf, 0, BUFSIZE); } 
+		}
+	}
+}
