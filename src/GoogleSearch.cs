@@ -5,6 +5,34 @@ using System.Web.Services.Protocols;
 using System.Web.Services;
 
 
+    [System.Web.Services.WebServiceBindingAttribute(Name="GoogleSearchBinding", Namespace="urn:GoogleSearch")]
+    public class GoogleSearchService : System.Web.Services.Protocols.SoapHttpClientProtocol {
+        
+        public GoogleSearchService() {
+            this.Url = System.Configuration.ConfigurationManager.AppSettings["GoogleSearchService"];
+            if (this.Url == null) {
+                this.Url = "http://api.google.com/search/beta2";
+            }
+        }
+        
+        [System.Web.Services.Protocols.SoapRpcMethodAttribute("urn:GoogleSearchAction", RequestNamespace="urn:GoogleSearch", ResponseNamespace="urn:GoogleSearch")]
+        [return: System.Xml.Serialization.SoapElementAttribute("return")]
+        public GoogleSearchResult doGoogleSearch(string key, string q, int start, int maxResults, bool filter, string restrict, bool safeSearch, string lr, string ie, string oe) {
+            object[] results = this.Invoke("doGoogleSearch", new object[] {
+                        key,
+                        q,
+                        start,
+                        maxResults,
+                        filter,
+                        restrict,
+                        safeSearch,
+                        lr,
+                        ie,
+                        oe});
+            return ((GoogleSearchResult)(results[0]));
+        }
+    }
+    
     [System.Xml.Serialization.SoapTypeAttribute("GoogleSearchResult", "urn:GoogleSearch")]
     public class GoogleSearchResult {
         

@@ -28,6 +28,14 @@ namespace GoogleControl
 			InitializeComponent();
 		}
 		
+		/// <summary>
+		/// Método necesario para admitir el Diseñador, no se puede modificar
+		/// el contenido del método con el editor de código.
+		/// </summary>
+		private void InitializeComponent()
+		{    
+		}
+		
 		public void include(String url)
 		{
 				String from = Request.ServerVariables["HTTP_HOST"] + Request.ServerVariables["URL"];
@@ -44,6 +52,7 @@ namespace GoogleControl
 					String tmp=new String(cbuf,0,rlen);
 					Response.Write(tmp.Replace("GoogleForm.aspx",url));
 					rlen=sr.Read(cbuf, 0, BUFSIZE); } 
+				wresp.Close();
 		}
 	}
 }

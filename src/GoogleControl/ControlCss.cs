@@ -27,6 +27,14 @@ namespace GoogleControl
 			//
 			InitializeComponent();
 		}
+		
+		/// <summary>
+		/// Método necesario para admitir el Diseñador, no se puede modificar
+		/// el contenido del método con el editor de código.
+		/// </summary>
+		private void InitializeComponent()
+		{    
+		}
 
 		
 		public void include()
@@ -45,6 +53,7 @@ namespace GoogleControl
 			while(rlen>0) { 
 				Response.Write(cbuf,0,rlen);
 				rlen=sr.Read(cbuf, 0, BUFSIZE); } 
+			wresp.Close();
 		}
 	}
 }

@@ -5,7 +5,6 @@ namespace GoogleControl{
 	using System.Web.UI.WebControls;
 	using System.Web.UI.HtmlControls;
 	using System.Collections;
-    using GoogleControl.com.google.api;
 
 	public partial class GoogleForm2 : System.Web.UI.Page{
 		protected Label title;
@@ -89,6 +88,11 @@ namespace GoogleControl{
 			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
 			//
 			InitializeComponent();
+		}
+		private void	InitializeComponent(){
+			search.Click += new EventHandler(OnSearch);
+			clear.Click += new EventHandler(OnClear);
+			result.ItemCommand += new DataGridCommandEventHandler(dgResult_Select);
 		}
 		private void OnSearch(Object sender, System.EventArgs e){
 			HtmlForm	hf;

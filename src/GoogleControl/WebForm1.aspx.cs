@@ -125,6 +125,17 @@ namespace GoogleControl
 			//
 			InitializeComponent();
 		}
+		
+		/// <summary>
+		/// Required method for Designer support - do not modify
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{    
+			this.search.Click += new System.EventHandler(this.OnSearch);
+			this.clear.Click += new System.EventHandler(this.OnClear);
+			this.result.ItemCommand += new System.Web.UI.WebControls.DataGridCommandEventHandler(this.dgResult_Select);
+		}
 		#endregion
 		
 		private void OnSearch(object sender, System.EventArgs e)

@@ -1,0 +1,1 @@
+<%@ Page language="c#" Codebehind="ControlCss.cs" AutoEventWireup="true" Inherits="GoogleControl.ControlCss" ContentType="text/css" %><% include(); %>

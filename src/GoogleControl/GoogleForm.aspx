@@ -1,0 +1,36 @@
+<%@ Page language="c#" Codebehind="GoogleForm2.cs" AutoEventWireup="true" Inherits="GoogleControl.GoogleForm2" %>
+<!DOCTYPE HTML PUBLIC "-//W3C//DTD HTML 4.0 Transitional//EN" >
+<HTML>
+	<HEAD>
+		<title>GoogleForm</title>
+		<LINK href="ControlCss.aspx" type="text/css" rel="stylesheet">
+	</HEAD>
+	<body>
+		<form id="Form1" method="post" runat="server">
+			<table id="Table1">
+				<tr>
+					<td><asp:Label id="title" runat="server">Search</asp:Label></td>
+				</tr>
+				<tr>
+					<td><asp:TextBox id="term" runat="server"></asp:TextBox>
+						<asp:Button id="search" runat="server" Text="Search"></asp:Button>
+						<asp:Button id="clear" runat="server" Text="Clear"></asp:Button></td>
+				</tr>
+				<tr>
+					<td><asp:DataGrid id="result" runat="server" AutoGenerateColumns="False" DataKeyField="Key">
+							<Columns>
+								<asp:ButtonColumn DataTextField="Title" HeaderText="Title" CommandName="Select"></asp:ButtonColumn>
+								<asp:BoundColumn DataField="URL" HeaderText="URL"></asp:BoundColumn>
+							</Columns>
+						</asp:DataGrid></td>
+				</tr>
+				<tr>
+					<td><asp:DataGrid id="detail" runat="server"></asp:DataGrid></td>
+				</tr>
+				<tr>
+					<td><asp:Label id="copyright" runat="server">Powered by Google</asp:Label></td>
+				</tr>
+			</table>
+		</form>
+	</body>
+</HTML>
