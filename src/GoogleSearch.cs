@@ -9,8 +9,11 @@ using System.Web.Services;
     public class GoogleSearchService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         public GoogleSearchService() {
-            this.Url = System.Configuration.ConfigurationManager.AppSettings["GoogleSearchService"];
-            if (this.Url == null) {
+            string urlSetting = System.Configuration.ConfigurationManager.AppSettings["GoogleSearchService"];
+            if ((urlSetting != null)) {
+                this.Url = urlSetting;
+            }
+            else {
                 this.Url = "http://api.google.com/search/beta2";
             }
         }
