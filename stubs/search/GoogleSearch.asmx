@@ -47,12 +47,12 @@ public class GoogleSearchStub : WebService
 		foreach (String file in files)
 		{
 			String[] lines = File.ReadAllLines(file);
-			String text = String.Join(" ", lines, 3, lines.Length - 3);
-			String all = lines[0] + " " + text;
+			String all = lines[0] + " " + String.Join(" ", lines, 3, lines.Length - 3);
+			String lower = all.ToLower();
 			int at = -1;
 			foreach (String word in words)
 			{
-				at = all.ToLower().IndexOf(word);
+				at = lower.IndexOf(word);
 				if (at == -1) break;
 			}
 			if (words.Length == 0 || at == -1) continue;
