@@ -131,7 +131,7 @@ namespace GoogleControl.Tests
 			page = Post(url, page, "term", "moon", "search", "Search");
 			Assert.Equal("Found 2 entries", Status(page));
 			Assert.Matches("<tr class=\"site-item\">\\s*<td><a [^>]*>Apollo program</a></td><td>http://127.0.0.1:8081/documents/apollo.txt</td>", page);
-			Assert.Matches("<tr class=\"site-alt\">\\s*<td><a [^>]*>Refracting telescopes</a>", page);
+			Assert.Matches("<tr class=\"site-alt\">\\s*<td><a [^>]*>Refracting telescopes \\| Optics</a>", page);
 			Assert.DoesNotContain("Sourdough", page);
 			Assert.Contains("<tr class=\"site-header\">", page);
 			Assert.Contains("<span id=\"labStatus\" class=\"site-status\">", page);
@@ -156,7 +156,7 @@ namespace GoogleControl.Tests
 			String url = Control + "WebForm1.aspx?from=" + Site;
 			String page = Select(url, Search(url, "moon"), 1);
 			AssertDetail(page, "How a lens telescope gathers light.", "http://127.0.0.1:8081/documents/telescope.txt",
-				"od first instruments for looking at the Moon and the bright planets.", "Refracting telescopes", "Top/Science/Astronomy/Instruments", "1k");
+				"od first instruments for looking at the Moon and the bright planets.", "Refracting telescopes | Optics", "Top/Science/Astronomy/Instruments", "1k");
 			Assert.Matches("id=\"detail\"[^>]*>\\s*<tr class=\"site-header\">", page);
 			Assert.Contains("<table width=\"700\" class=\"site-table\">", page);
 
@@ -201,6 +201,13 @@ namespace GoogleControl.Tests
 				Assert.Equal("text/css", answer.Content.Headers.ContentType.MediaType);
 				Assert.Contains(".site-title {", await answer.Content.ReadAsStringAsync());
 			}
+		}
+
+		[Fact]
+		public void ControlCssIsEmptyForASiteWithNoConfig()
+		{
+			Get(Control + "WebForm1.aspx?from=127.0.0.1:8082/noconfig/index.html");
+			Assert.Equal("", Get(Control + "ControlCss.aspx"));
 		}
 	}
 }

@@ -43,9 +43,10 @@ namespace GoogleControl
 			if (referer==null) return;
 			
 			RefererItem item = (RefererItem) Global.pages[referer];
+			if (item==null || item.css==null) return;
 			WebRequest wr=WebRequest.Create(item.css);
 			WebResponse wresp=wr.GetResponse(); 
-			StreamReader sr=new StreamReader(wresp.GetResponseStream(), Encoding.ASCII); 
+			StreamReader sr=new StreamReader(wresp.GetResponseStream(), Encoding.UTF8); 
 			int BUFSIZE=1024;
 			char[] cbuf=new char[BUFSIZE];
 			int rlen=0; 

@@ -35,11 +35,11 @@ namespace GoogleControl
 		
 		public static void initialize(String referer,String path,bool checkRemote)
 		{
+			XmlTextReader reader = null;
 			Monitor.Enter(typeof(Global));
 			try
 			{
 				if (pages.Contains(referer)) return;
-				XmlTextReader reader = null;
 				RefererItem item = new RefererItem();
 		
 				if (checkRemote)
@@ -56,6 +56,7 @@ namespace GoogleControl
 					}
 					catch(Exception e)
 					{
+						reader.Close();
 						reader = null;
 					}
 				}
@@ -97,6 +98,7 @@ namespace GoogleControl
 			}
 			finally 
 			{
+				if (reader!=null) reader.Close();
 				Monitor.Exit(typeof(Global));
 			}
 		}

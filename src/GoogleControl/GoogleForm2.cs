@@ -78,9 +78,9 @@ namespace GoogleControl{
 				String	ss = lc.Text;
 				if (ss.IndexOf("<table id=\"Table1\">" ,0) >= 0)
 				if (toMax == true)
-					lc.Text = ss.Replace("<table id=\"Table1\">" ,"<table id=\"Table1\" width=\"" + item.tableMaxWidth + "\" class=\"" + item.tableCss + "\">");
+					lc.Text = ss.Replace("<table id=\"Table1\">" ,"<table id=\"Table1\" width=\"" + HttpUtility.HtmlAttributeEncode(item.tableMaxWidth) + "\" class=\"" + HttpUtility.HtmlAttributeEncode(item.tableCss) + "\">");
 				else
-					lc.Text = ss.Replace("<table id=\"Table1\">" ,"<table id=\"Table1\" width=\"" + item.tableMinWidth + "\" class=\"" + item.tableCss + "\">");
+					lc.Text = ss.Replace("<table id=\"Table1\">" ,"<table id=\"Table1\" width=\"" + HttpUtility.HtmlAttributeEncode(item.tableMinWidth) + "\" class=\"" + HttpUtility.HtmlAttributeEncode(item.tableCss) + "\">");
 			}
 		}
 		private void	Page_Init(object sender, EventArgs e){
@@ -139,7 +139,7 @@ namespace GoogleControl{
 			if (index == -1)
 				return;
 			String	qs = (String)result.DataKeys[index];
-			String []es = qs.Split('|');
+			String []es = qs.Split('\x1F');
 			ArrayList al = new ArrayList();
 			DetailItem	di = new DetailItem("Summary",es[0]);
 			al.Add(di);

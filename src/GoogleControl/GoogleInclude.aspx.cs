@@ -177,7 +177,7 @@ namespace GoogleControl
 			if (k!=-1)
 			{
 				String key = (String) result.DataKeys[k];
-				String[] aux = key.Split(new char[1] {'|'} );
+				String[] aux = key.Split(new char[1] {'\x1F'} );
 				ArrayList da = new ArrayList();
 				
 				DetailItem di = new DetailItem("Summary",aux[0]);

@@ -192,7 +192,7 @@ namespace GoogleControl
 			if (k!=-1)
 			{
 				String key = (String) result.DataKeys[k];
-				String[] aux = key.Split(new char[1] {'|'} );
+				String[] aux = key.Split(new char[1] {'\x1F'} );
 				ArrayList da = new ArrayList();
 				
 				DetailItem di = new DetailItem("Summary",aux[0]);
@@ -328,7 +328,8 @@ namespace GoogleControl
 		}
 		public String Key
 		{
-			get {  return summary + '|' + url + '|' + snippet + '|' + title + '|' + cachedSize + "|" + directoryTitle; }			
+			// '\x1F' no puede venir en el XML del servicio; '|' sí, en títulos y snippets
+			get {  return summary + '\x1F' + url + '\x1F' + snippet + '\x1F' + title + '\x1F' + cachedSize + '\x1F' + directoryTitle; }			
 		}
 	}
 	
