@@ -10,7 +10,7 @@ using Xunit;
 namespace GoogleControl.Tests
 {
 	/// <summary>
-	/// The jobs of the pages, asked over HTTP as a browser would, against the program that `./run test` starts
+	/// What the pages do, asked over HTTP as a browser would, against the program that `./run test` starts
 	/// (the control on 8080, the search web service's stand-in on 8081, the embedding site's stand-in on 8082).
 	/// All in one class, so that they run one after the other: one of them puts a GoogleControl.xml beside the pages.
 	/// </summary>

@@ -23,12 +23,11 @@ namespace GoogleControl{
 				String	filename = Request.ServerVariables["PATH_TRANSLATED"];
 				String	referer = getReferer();
 				Global.initialize(referer, filename, true);
-				RefererItem ref2 = null;
-				ref2 = (RefererItem) Global.pages[referer];
-				if (ref2.titleCss != null)
-					title.CssClass = ref2.titleCss;
-				if (ref2.copyrightCss != null)
-					copyright.CssClass = ref2.copyrightCss;
+				RefererItem item = (RefererItem) Global.pages[referer];
+				if (item.titleCss != null)
+					title.CssClass = item.titleCss;
+				if (item.copyrightCss != null)
+					copyright.CssClass = item.copyrightCss;
 				resize(getForm(), referer, false);
 			}
 		}
@@ -40,15 +39,15 @@ namespace GoogleControl{
 			referer = Request.QueryString["from"];
 			if(referer == null){
 				referer = Request.ServerVariables["HTTP_HOST"] + Request.ServerVariables["URL"];
-				int index2 = referer.LastIndexOf('/');
-				if(index2 == -1)
+				int index = referer.LastIndexOf('/');
+				if(index == -1)
 					return null;
-				referer = referer.Substring(0,index2 + 1);
+				referer = referer.Substring(0,index + 1);
 			}else{
-				int index2 = referer.LastIndexOf('/');
-				if(index2 == -1)
+				int index = referer.LastIndexOf('/');
+				if(index == -1)
 					return null;
-				referer = referer.Substring(0,index2 + 1);
+				referer = referer.Substring(0,index + 1);
 				Session.Add("referer",referer);
 			}
 			return referer;
@@ -106,11 +105,11 @@ namespace GoogleControl{
 				return;
 			labStatus = new Label();
 			String	referer = getReferer();
-			RefererItem ref2 = (RefererItem)Global.pages[referer];
+			RefererItem item = (RefererItem)Global.pages[referer];
 
 			labStatus.ID = "labStatus";
-			if (ref2.statusCss != null)
-				labStatus.CssClass = ref2.statusCss;
+			if (item.statusCss != null)
+				labStatus.CssClass = item.statusCss;
 			cc.Add(labStatus);
 			if (term.Text.Length == 0){
 				labStatus.Text = "You must set the search string";
@@ -127,12 +126,12 @@ namespace GoogleControl{
 			result.DataBind();
 			labStatus.Text = "Found " + nb + " entries";
 
-			if (ref2.dgHeaderCss != null)
-				result.HeaderStyle.CssClass = ref2.dgHeaderCss;
-			if (ref2.dgCss != null)
-				result.ItemStyle.CssClass = ref2.dgCss;
-			if (ref2.dgAltCss != null)
-				result.AlternatingItemStyle.CssClass = ref2.dgAltCss;
+			if (item.dgHeaderCss != null)
+				result.HeaderStyle.CssClass = item.dgHeaderCss;
+			if (item.dgCss != null)
+				result.ItemStyle.CssClass = item.dgCss;
+			if (item.dgAltCss != null)
+				result.AlternatingItemStyle.CssClass = item.dgAltCss;
 		}
 		private void	dgResult_Select(object source, System.Web.UI.WebControls.DataGridCommandEventArgs e){
 			int	index = e.Item.ItemIndex;
@@ -157,18 +156,18 @@ namespace GoogleControl{
 			detail.DataBind();
 
 			String	referer = getReferer();
-			RefererItem ref2 = (RefererItem)Global.pages[referer];
-			if (ref2.dgHeaderCss != null){
-				result.HeaderStyle.CssClass = ref2.dgHeaderCss;
-				detail.HeaderStyle.CssClass = ref2.dgHeaderCss;
+			RefererItem item = (RefererItem)Global.pages[referer];
+			if (item.dgHeaderCss != null){
+				result.HeaderStyle.CssClass = item.dgHeaderCss;
+				detail.HeaderStyle.CssClass = item.dgHeaderCss;
 			}
-			if (ref2.dgCss != null){
-				result.ItemStyle.CssClass = ref2.dgCss;
-				detail.ItemStyle.CssClass = ref2.dgCss;
+			if (item.dgCss != null){
+				result.ItemStyle.CssClass = item.dgCss;
+				detail.ItemStyle.CssClass = item.dgCss;
 			}
-			if (ref2.dgAltCss != null){
-				result.AlternatingItemStyle.CssClass = ref2.dgAltCss;
-				detail.AlternatingItemStyle.CssClass = ref2.dgAltCss;
+			if (item.dgAltCss != null){
+				result.AlternatingItemStyle.CssClass = item.dgAltCss;
+				detail.AlternatingItemStyle.CssClass = item.dgAltCss;
 			}
 			resize(getForm(), referer,true);
 		}

@@ -41,8 +41,7 @@ namespace GoogleControl
 			if (!IsPostBack)
 			{
 				
-				RefererItem ri = null;
-				ri = (RefererItem) Global.pages[referer];
+				RefererItem ri = (RefererItem) Global.pages[referer];
 				if (ri.titleCss!=null) title.CssClass=ri.titleCss; 
 				if (ri.copyrightCss!=null) copyright.CssClass=ri.copyrightCss;
 		

@@ -40,8 +40,7 @@ namespace GoogleControl
 				String referer = getReferer();
 				Global.initialize(referer,path,true);
 				
-				RefererItem ri = null;
-				ri = (RefererItem) Global.pages[referer];
+				RefererItem ri = (RefererItem) Global.pages[referer];
 				if (ri.titleCss!=null) title.CssClass=ri.titleCss; 
 				if (ri.copyrightCss!=null) copyright.CssClass=ri.copyrightCss;
 		
